@@ -22,7 +22,7 @@ namespace Galteren.RimWorld.TwoWayRelationsView.Tests
         [Fact]
         public void ModLoadsItsSettingsAndPatchesTheSocialTab()
         {
-            Scene scene = TestGame.Scene(Colony);
+            TestGame.Scene(Colony);
 
             Assert.NotNull(TwoWayRelationsMod.Instance);
             Assert.NotNull(TwoWayRelationsMod.Settings);
