@@ -122,7 +122,7 @@ namespace Galteren.RimWorld.TwoWayRelationsView.Example
                 IsColonist = flags.Contains("colonist"),
                 IsPrisonerOfColony = flags.Contains("prisoner"),
                 IsSlaveOfColony = flags.Contains("slave"),
-                HostFaction = flags.Where(flag => flag.StartsWith("guest=")).Select(flag => new Faction(flag.Substring(6))).FirstOrDefault(),
+                HostFaction = flags.Contains("guest") ? new Faction() : null,
                 Dead = flags.Contains("dead"),
                 PortraitFails = flags.Contains("noportrait")
             };

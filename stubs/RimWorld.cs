@@ -24,12 +24,6 @@ namespace RimWorld
 
     public class Faction
     {
-        public Faction(string name)
-        {
-            Name = name;
-        }
-
-        public string Name { get; }
     }
 
     /// <summary>Direct relations as added, and opinions as set (the game sums them from thoughts).</summary>

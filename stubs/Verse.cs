@@ -54,12 +54,10 @@ namespace Verse
     {
         public ModContentPack(string rootDir, string packageId)
         {
-            RootDir = rootDir;
             PackageId = packageId;
             Translator.LoadKeyed(Path.Combine(rootDir, "Languages", "English", "Keyed"));
         }
 
-        public string RootDir { get; }
         public string PackageId { get; }
     }
 

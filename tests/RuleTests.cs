@@ -27,7 +27,7 @@ namespace Galteren.RimWorld.TwoWayRelationsView.Tests
         public void DisplayKeepsOnlyLivingSpawnedHumanlikeColonyMembersOrGuestsWithAnOpinion()
         {
             Scene scene = TestGame.Scene(
-                "pawn Alice colonist", "pawn Sla slave", "pawn Pri prisoner", "pawn Gue guest=Traders", "pawn Col colonist",
+                "pawn Alice colonist", "pawn Sla slave", "pawn Pri prisoner", "pawn Gue guest", "pawn Col colonist",
                 "pawn Dead colonist dead", "pawn Gone colonist", "pawn Off colonist offmap", "pawn Beast colonist animal",
                 "pawn Wild none", "pawn Cold colonist", "pawn Untracked colonist",
                 "opinion Alice Alice 10", "opinion Alice Sla 10", "opinion Alice Pri 10", "opinion Gue Alice 10", "opinion Alice Col -10",
