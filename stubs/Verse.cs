@@ -383,8 +383,7 @@ namespace Verse
 
         public static void DrawLine(Vector2 start, Vector2 end, Color color, float width)
         {
-            DrawLog.Add("line", Rect.MinMaxRect(Mathf.Min(start.x, end.x), Mathf.Min(start.y, end.y), Mathf.Max(start.x, end.x), Mathf.Max(start.y, end.y)), null,
-                start + "->" + end + " color=" + color + " width=" + DrawLog.Format(width));
+            DrawLog.Add("line", default, null, start + "->" + end + " color=" + color + " width=" + DrawLog.Format(width));
         }
 
         public static void DrawMenuSection(Rect rect) => DrawLog.Add("menu-section", rect, "");
