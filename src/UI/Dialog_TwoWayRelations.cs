@@ -6,7 +6,7 @@
  * Opinion labels share one list of occupied rects. The list starts with every node's click area
  * and grows as each label is placed, so later labels steer around nodes and earlier labels.
  */
-using System;
+using System.Collections.Generic;
 using RimWorld;
 using UnityEngine;
 using Verse;
@@ -56,7 +56,7 @@ namespace Galteren.RimWorld.TwoWayRelationsView.UI
 		/// <summary>
 		/// Ordered by relation priority, then by opinion strength, and capped at 12 entries.
 		/// </summary>
-		private readonly System.Collections.Generic.List<Pawn> displayedPawns;
+		private readonly List<Pawn> displayedPawns;
 		/// <summary>
 		/// Degrees within which an angle is snapped to an exact axis offset, so cos/sin rounding
 		/// leaves no tiny stray component.
@@ -105,7 +105,7 @@ namespace Galteren.RimWorld.TwoWayRelationsView.UI
 			}
 			Rect graphRect = contentRect.ContractedBy(2f);
 			PawnNodeLayout centerNodeLayout = BuildCenterNode(graphRect, displayedPawns.Count);
-			System.Collections.Generic.List<PawnNodeLayout> otherNodeLayouts = BuildOtherNodeLayouts(graphRect, centerNodeLayout);
+			List<PawnNodeLayout> otherNodeLayouts = BuildOtherNodeLayouts(graphRect, centerNodeLayout);
 			DrawConnections(graphRect, centerNodeLayout, otherNodeLayouts);
 			DrawPawnNode(centerNodeLayout, true);
 			for (int index = 0; index < otherNodeLayouts.Count; index++)
@@ -136,9 +136,9 @@ namespace Galteren.RimWorld.TwoWayRelationsView.UI
 		/// left. When the minimum radii exceed the rect, BuildNodeLayout's clamping pushes nodes
 		/// onto the edges.
 		/// </summary>
-		private System.Collections.Generic.List<PawnNodeLayout> BuildOtherNodeLayouts(Rect graphRect, PawnNodeLayout centerNode)
+		private List<PawnNodeLayout> BuildOtherNodeLayouts(Rect graphRect, PawnNodeLayout centerNode)
 		{
-			System.Collections.Generic.List<PawnNodeLayout> nodeLayouts = new System.Collections.Generic.List<PawnNodeLayout>();
+			List<PawnNodeLayout> nodeLayouts = new List<PawnNodeLayout>();
 			if (displayedPawns.Count == 0)
 			{
 				// With nobody to show, the message is drawn where the ring would be, and the empty
@@ -225,9 +225,9 @@ namespace Galteren.RimWorld.TwoWayRelationsView.UI
 		/// Every line is drawn in a first pass and its data collected. Labels follow in a second
 		/// pass so they paint over all lines, not only their own.
 		/// </summary>
-		private void DrawConnections(Rect graphRect, PawnNodeLayout centerNode, System.Collections.Generic.List<PawnNodeLayout> otherNodes)
+		private void DrawConnections(Rect graphRect, PawnNodeLayout centerNode, List<PawnNodeLayout> otherNodes)
 		{
-			System.Collections.Generic.List<RelationDrawData> relations = new System.Collections.Generic.List<RelationDrawData>();
+			List<RelationDrawData> relations = new List<RelationDrawData>();
 			for (int index = 0; index < otherNodes.Count; index++)
 			{
 				PawnNodeLayout otherNode = otherNodes[index];
@@ -239,14 +239,14 @@ namespace Galteren.RimWorld.TwoWayRelationsView.UI
 				RelationGraphDrawer.DrawTwoWayConnection(layout, lineColor);
 				relations.Add(new RelationDrawData(layout, otherNode.Pawn, opinions, labelBorderColor));
 			}
-			System.Collections.Generic.List<Rect> occupiedRects = BuildInitialOpinionLabelObstacles(centerNode, otherNodes);
+			List<Rect> occupiedRects = BuildInitialOpinionLabelObstacles(centerNode, otherNodes);
 			for (int index = 0; index < relations.Count; index++)
 			{
 				DrawOpinionLabels(graphRect, relations[index], occupiedRects);
 			}
 		}
 
-		private void DrawOpinionLabels(Rect graphRect, RelationDrawData relationData, System.Collections.Generic.List<Rect> occupiedRects)
+		private void DrawOpinionLabels(Rect graphRect, RelationDrawData relationData, List<Rect> occupiedRects)
 		{
 			TwoWayRelationLayout layout = relationData.Layout;
 			DrawOpinionLabelIfNonZero(graphRect, layout.SelectedToOtherStart, layout.SelectedToOtherEnd, layout.SelectedToOtherLabelCenter, selectedPawn, relationData.OtherPawn, relationData.Opinions.SelectedToOther, relationData.LabelBorderColor, occupiedRects);
@@ -257,7 +257,7 @@ namespace Galteren.RimWorld.TwoWayRelationsView.UI
 		/// A zero score gets no label or tooltip. The placed rect is reserved only after drawing,
 		/// so each later label avoids it.
 		/// </summary>
-		private void DrawOpinionLabelIfNonZero(Rect graphRect, Vector2 lineStart, Vector2 lineEnd, Vector2 preferredCenter, Pawn sourcePawn, Pawn targetPawn, int opinionValue, Color borderColor, System.Collections.Generic.List<Rect> occupiedRects)
+		private void DrawOpinionLabelIfNonZero(Rect graphRect, Vector2 lineStart, Vector2 lineEnd, Vector2 preferredCenter, Pawn sourcePawn, Pawn targetPawn, int opinionValue, Color borderColor, List<Rect> occupiedRects)
 		{
 			if (opinionValue == 0)
 			{
@@ -274,9 +274,9 @@ namespace Galteren.RimWorld.TwoWayRelationsView.UI
 		/// Seeds the obstacles with every node's portrait-plus-label area, so no label is placed
 		/// over a pawn.
 		/// </summary>
-		private static System.Collections.Generic.List<Rect> BuildInitialOpinionLabelObstacles(PawnNodeLayout centerNode, System.Collections.Generic.List<PawnNodeLayout> otherNodes)
+		private static List<Rect> BuildInitialOpinionLabelObstacles(PawnNodeLayout centerNode, List<PawnNodeLayout> otherNodes)
 		{
-			System.Collections.Generic.List<Rect> occupiedRects = new System.Collections.Generic.List<Rect>();
+			List<Rect> occupiedRects = new List<Rect>();
 			ReserveOpinionLabelRect(occupiedRects, BuildPawnNodeClickRect(centerNode));
 			for (int index = 0; index < otherNodes.Count; index++)
 			{
@@ -292,7 +292,7 @@ namespace Galteren.RimWorld.TwoWayRelationsView.UI
 		/// the fewest overlaps wins, with ties going to the smaller offset. Example: pushOut 2,
 		/// alongSide 1, sign -1 gives an offset of outward*28 - line*14.
 		/// </summary>
-		private Rect ResolveOpinionLabelRect(Rect graphRect, Vector2 lineStart, Vector2 lineEnd, Vector2 preferredCenter, string label, System.Collections.Generic.List<Rect> occupiedRects)
+		private Rect ResolveOpinionLabelRect(Rect graphRect, Vector2 lineStart, Vector2 lineEnd, Vector2 preferredCenter, string label, List<Rect> occupiedRects)
 		{
 			Rect bounds = graphRect.ContractedBy(3f);
 			Vector2 lineDirection = lineEnd - lineStart;
@@ -381,7 +381,7 @@ namespace Galteren.RimWorld.TwoWayRelationsView.UI
 			return new Rect(clampedX, clampedY, rect.width, rect.height);
 		}
 
-		private static int CountOverlaps(Rect rect, System.Collections.Generic.List<Rect> occupiedRects)
+		private static int CountOverlaps(Rect rect, List<Rect> occupiedRects)
 		{
 			int overlapCount = 0;
 			// Stored obstacles are already padded by 3, so the extra 3 here keeps roughly a 6 px
@@ -397,7 +397,7 @@ namespace Galteren.RimWorld.TwoWayRelationsView.UI
 			return overlapCount;
 		}
 
-		private static void ReserveOpinionLabelRect(System.Collections.Generic.List<Rect> occupiedRects, Rect rect)
+		private static void ReserveOpinionLabelRect(List<Rect> occupiedRects, Rect rect)
 		{
 			occupiedRects.Add(ExpandRect(rect, 3f));
 		}
