@@ -70,14 +70,14 @@ namespace Galteren.RimWorld.TwoWayRelationsView.Services
             // Rival wins if either side's opinion is -25 or lower, and this is tested before
             // Friend. For example, opinions of 40 and -30 give Rival. Opinions of 30 and 0 give
             // Friend.
-            int opinionDifficulty = System.Math.Min(selectedToOther, otherToSelected);
-            if (opinionDifficulty <= RelationViewSettings.RivalOpinionFallbackThreshold)
+            int lowerOpinion = System.Math.Min(selectedToOther, otherToSelected);
+            if (lowerOpinion <= RelationViewSettings.RivalOpinionFallbackThreshold)
             {
                 return RelationVisualKind.Rival;
             }
 
-            int opinionFriendly = System.Math.Max(selectedToOther, otherToSelected);
-            if (opinionFriendly >= RelationViewSettings.FriendOpinionFallbackThreshold)
+            int higherOpinion = System.Math.Max(selectedToOther, otherToSelected);
+            if (higherOpinion >= RelationViewSettings.FriendOpinionFallbackThreshold)
             {
                 return RelationVisualKind.Friend;
             }
