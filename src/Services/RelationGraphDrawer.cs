@@ -25,21 +25,12 @@ namespace Galteren.RimWorld.TwoWayRelationsView.Services
         /// </summary>
         private const float ArrowFillStep = 0.75f;
 
-        /// <summary>
-        /// The offset, inset and label distance below are literals that share their values with the
-        /// TwoWay* constants in RelationViewSettings. Changing those constants does not change the
-        /// layout.
-        /// </summary>
         public static TwoWayRelationLayout BuildLayout(
             Rect selectedRect,
             Rect selectedLabelRect,
             Rect otherRect,
             Rect otherLabelRect)
         {
-            const float sideOffset = 12f;
-            const float arrowInset = 6f;
-            const float arrowEndInset = 8f;
-
             Vector2 center = selectedRect.center;
             Vector2 dir = (otherRect.center - center).normalized;
             // Coincident centres normalise to zero, so the arrows fall back to pointing right
@@ -65,17 +56,17 @@ namespace Galteren.RimWorld.TwoWayRelationsView.Services
 
             // Each arrow starts 6 px past its source edge and stops 8 px short of its target edge,
             // which leaves room for the head to end before the node.
-            Vector2 selectedToOtherStart = selectedEdge + dir * arrowInset + normal * sideOffset;
-            Vector2 selectedToOtherEnd = otherEdge - dir * arrowEndInset + normal * sideOffset;
-            Vector2 otherToSelectedStart = otherEdge - dir * arrowInset - normal * sideOffset;
-            Vector2 otherToSelectedEnd = selectedEdge + dir * arrowEndInset - normal * sideOffset;
+            Vector2 selectedToOtherStart = selectedEdge + dir * RelationViewSettings.TwoWayStartOutset + normal * RelationViewSettings.TwoWayLineOffset;
+            Vector2 selectedToOtherEnd = otherEdge - dir * RelationViewSettings.TwoWayEndInset + normal * RelationViewSettings.TwoWayLineOffset;
+            Vector2 otherToSelectedStart = otherEdge - dir * RelationViewSettings.TwoWayStartOutset - normal * RelationViewSettings.TwoWayLineOffset;
+            Vector2 otherToSelectedEnd = selectedEdge + dir * RelationViewSettings.TwoWayEndInset - normal * RelationViewSettings.TwoWayLineOffset;
 
             // Each label sits 32 px beyond the midpoint of its own arrow, on that arrow's side, so
             // the two opinion labels land on opposite sides.
             Vector2 selectedToOtherLabel =
-                Vector2.Lerp(selectedToOtherStart, selectedToOtherEnd, 0.5f) + normal * 32f;
+                Vector2.Lerp(selectedToOtherStart, selectedToOtherEnd, 0.5f) + normal * RelationViewSettings.TwoWayLabelOffset;
             Vector2 otherToSelectedLabel =
-                Vector2.Lerp(otherToSelectedStart, otherToSelectedEnd, 0.5f) - normal * 32f;
+                Vector2.Lerp(otherToSelectedStart, otherToSelectedEnd, 0.5f) - normal * RelationViewSettings.TwoWayLabelOffset;
 
             return new TwoWayRelationLayout(
                 selectedToOtherStart,
@@ -136,11 +127,11 @@ namespace Galteren.RimWorld.TwoWayRelationsView.Services
 
         public static void DrawTwoWayConnection(TwoWayRelationLayout layout, Color lineColor)
         {
-            DrawArrowBody(layout.SelectedToOtherStart, layout.SelectedToOtherEnd, lineThickness: 1.6f, lineColor);
-            DrawArrowHead(layout.SelectedToOtherStart, layout.SelectedToOtherEnd, 8f, 30f, lineColor);
+            DrawArrowBody(layout.SelectedToOtherStart, layout.SelectedToOtherEnd, RelationViewSettings.TwoWayLineThickness, lineColor);
+            DrawArrowHead(layout.SelectedToOtherStart, layout.SelectedToOtherEnd, RelationViewSettings.TwoWayArrowLength, RelationViewSettings.TwoWayArrowAngle, lineColor);
 
-            DrawArrowBody(layout.OtherToSelectedStart, layout.OtherToSelectedEnd, 1.6f, lineColor);
-            DrawArrowHead(layout.OtherToSelectedStart, layout.OtherToSelectedEnd, 8f, 30f, lineColor);
+            DrawArrowBody(layout.OtherToSelectedStart, layout.OtherToSelectedEnd, RelationViewSettings.TwoWayLineThickness, lineColor);
+            DrawArrowHead(layout.OtherToSelectedStart, layout.OtherToSelectedEnd, RelationViewSettings.TwoWayArrowLength, RelationViewSettings.TwoWayArrowAngle, lineColor);
         }
 
         /// <summary>
@@ -194,7 +185,7 @@ namespace Galteren.RimWorld.TwoWayRelationsView.Services
             // The shaft stops 8 px before the end, which matches the head length drawn in
             // DrawTwoWayConnection, so the line does not poke through the tip. Example: a 100 px
             // arrow gets a 92 px shaft.
-            float lineLength = Mathf.Max(0f, distance - 8f);
+            float lineLength = Mathf.Max(0f, distance - RelationViewSettings.TwoWayArrowLength);
             Vector2 lineEnd = start + direction * lineLength;
 
             DrawLine(start, lineEnd, lineThickness, color);

@@ -59,10 +59,6 @@ namespace Galteren.RimWorld.TwoWayRelationsView.Services
         public const float CircularRadiusPaddingX = 20f;
         public const float CircularRadiusPaddingY = 26f;
 
-        /// <summary>
-        /// RelationGraphDrawer uses its own literals with these same values, so editing these does
-        /// not move the arrows.
-        /// </summary>
         public const float TwoWayLineOffset = 12f;
         public const float TwoWayLabelOffset = 32f;
         public const float TwoWayStartOutset = 6f;
