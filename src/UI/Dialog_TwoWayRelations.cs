@@ -66,7 +66,7 @@ namespace Galteren.RimWorld.TwoWayRelationsView.UI
 		public SocialTabRelationsGraphRenderer(Pawn pawn)
 		{
 			selectedPawn = pawn;
-			displayedPawns = PawnRelationDisplayUtil.GetDisplayPawns(selectedPawn, 12);
+			displayedPawns = PawnRelationDisplayUtil.GetDisplayPawns(selectedPawn, RelationViewSettings.MaxDisplayedOtherPawns);
 		}
 
 		/// <summary>
@@ -75,12 +75,12 @@ namespace Galteren.RimWorld.TwoWayRelationsView.UI
 		/// </summary>
 		public void DrawInTab(Rect tabRect)
 		{
-			Rect contentRect = tabRect.ContractedBy(6f);
-			Rect headerRect = new Rect(contentRect.x, contentRect.y, contentRect.width - 40f, 30f);
+			Rect contentRect = tabRect.ContractedBy(RelationViewSettings.SocialTabOuterPadding);
+			Rect headerRect = new Rect(contentRect.x, contentRect.y, contentRect.width - RelationViewSettings.SocialTabHeaderRightReserve, RelationViewSettings.SocialTabHeaderHeight);
 			Widgets.Label(headerRect, BuildHeaderText());
-			Rect previewRect = new Rect(contentRect.x, headerRect.yMax + 4f, contentRect.width, contentRect.height - headerRect.height - 4f);
+			Rect previewRect = new Rect(contentRect.x, headerRect.yMax + RelationViewSettings.SocialTabHeaderTopGap, contentRect.width, contentRect.height - headerRect.height - RelationViewSettings.SocialTabHeaderTopGap);
 			Widgets.DrawMenuSection(previewRect);
-			DrawRelationPreview(previewRect.ContractedBy(8f));
+			DrawRelationPreview(previewRect.ContractedBy(RelationViewSettings.SocialTabBodyPadding));
 		}
 
 		private string BuildHeaderText()
@@ -103,7 +103,7 @@ namespace Galteren.RimWorld.TwoWayRelationsView.UI
 				Widgets.Label(contentRect, "BRV_NoCenterPawnMessage".Translate());
 				return;
 			}
-			Rect graphRect = contentRect.ContractedBy(2f);
+			Rect graphRect = contentRect.ContractedBy(RelationViewSettings.SocialTabGraphPadding);
 			PawnNodeLayout centerNodeLayout = BuildCenterNode(graphRect, displayedPawns.Count);
 			List<PawnNodeLayout> otherNodeLayouts = BuildOtherNodeLayouts(graphRect, centerNodeLayout);
 			DrawConnections(graphRect, centerNodeLayout, otherNodeLayouts);
@@ -124,9 +124,9 @@ namespace Galteren.RimWorld.TwoWayRelationsView.UI
 			Vector2 centerPosition = graphRect.center;
 			if (otherCount == 1)
 			{
-				centerPosition.x = graphRect.x + graphRect.width * 0.38f;
+				centerPosition.x = graphRect.x + graphRect.width * RelationViewSettings.OneTargetCenterXRatio;
 			}
-			return BuildNodeLayout(selectedPawn, centerPosition, 56f, graphRect);
+			return BuildNodeLayout(selectedPawn, centerPosition, RelationViewSettings.CenterPawnPortraitSize, graphRect);
 		}
 
 		/// <summary>
@@ -148,26 +148,26 @@ namespace Galteren.RimWorld.TwoWayRelationsView.UI
 			}
 			if (displayedPawns.Count == 1)
 			{
-				Vector2 singlePosition = new Vector2(graphRect.x + graphRect.width * 0.74f, centerNode.PortraitRect.center.y);
-				nodeLayouts.Add(BuildNodeLayout(displayedPawns[0], singlePosition, 42f, graphRect));
+				Vector2 singlePosition = new Vector2(graphRect.x + graphRect.width * RelationViewSettings.OneTargetOtherXRatio, centerNode.PortraitRect.center.y);
+				nodeLayouts.Add(BuildNodeLayout(displayedPawns[0], singlePosition, RelationViewSettings.OtherPawnPortraitSize, graphRect));
 				return nodeLayouts;
 			}
 			if (displayedPawns.Count == 2)
 			{
 				float centerY = centerNode.PortraitRect.center.y;
-				nodeLayouts.Add(BuildNodeLayout(displayedPawns[0], new Vector2(graphRect.x + graphRect.width * 0.24f, centerY), 42f, graphRect));
-				nodeLayouts.Add(BuildNodeLayout(displayedPawns[1], new Vector2(graphRect.x + graphRect.width * 0.76f, centerY), 42f, graphRect));
+				nodeLayouts.Add(BuildNodeLayout(displayedPawns[0], new Vector2(graphRect.x + graphRect.width * RelationViewSettings.TwoTargetsLeftXRatio, centerY), RelationViewSettings.OtherPawnPortraitSize, graphRect));
+				nodeLayouts.Add(BuildNodeLayout(displayedPawns[1], new Vector2(graphRect.x + graphRect.width * RelationViewSettings.TwoTargetsRightXRatio, centerY), RelationViewSettings.OtherPawnPortraitSize, graphRect));
 				return nodeLayouts;
 			}
-			float radiusX = Mathf.Max(140f, graphRect.width * 0.5f - 20f);
-			float radiusY = Mathf.Max(120f, graphRect.height * 0.5f - 26f);
+			float radiusX = Mathf.Max(140f, graphRect.width * 0.5f - RelationViewSettings.CircularRadiusPaddingX);
+			float radiusY = Mathf.Max(120f, graphRect.height * 0.5f - RelationViewSettings.CircularRadiusPaddingY);
 			float step = 360f / displayedPawns.Count;
 			float startDegrees = -90f;
 			for (int index = 0; index < displayedPawns.Count; index++)
 			{
 				Vector2 offset = BuildCircularOffset(startDegrees + step * index, radiusX, radiusY);
 				Vector2 centerPosition = centerNode.PortraitRect.center + offset;
-				nodeLayouts.Add(BuildNodeLayout(displayedPawns[index], centerPosition, 42f, graphRect));
+				nodeLayouts.Add(BuildNodeLayout(displayedPawns[index], centerPosition, RelationViewSettings.OtherPawnPortraitSize, graphRect));
 			}
 			return nodeLayouts;
 		}
@@ -210,14 +210,14 @@ namespace Galteren.RimWorld.TwoWayRelationsView.UI
 		{
 			float halfPortraitSize = portraitSize * 0.5f;
 			float labelWidth = Mathf.Max(72f, portraitSize + 24f);
-			float nodeHeight = portraitSize + 8f + 20f;
+			float nodeHeight = portraitSize + RelationViewSettings.NodeSpacing + RelationViewSettings.NodeLabelHeight;
 			float minCenterX = graphRect.x + labelWidth * 0.5f;
 			float maxCenterX = graphRect.xMax - labelWidth * 0.5f;
 			float minCenterY = graphRect.y + halfPortraitSize;
 			float maxCenterY = graphRect.yMax - (nodeHeight - halfPortraitSize);
 			Vector2 clampedCenter = new Vector2(Mathf.Clamp(centerPosition.x, minCenterX, maxCenterX), Mathf.Clamp(centerPosition.y, minCenterY, maxCenterY));
 			Rect portraitRect = new Rect(clampedCenter.x - halfPortraitSize, clampedCenter.y - halfPortraitSize, portraitSize, portraitSize);
-			Rect labelRect = new Rect(clampedCenter.x - labelWidth * 0.5f, portraitRect.yMax + 8f, labelWidth, 20f);
+			Rect labelRect = new Rect(clampedCenter.x - labelWidth * 0.5f, portraitRect.yMax + RelationViewSettings.NodeSpacing, labelWidth, RelationViewSettings.NodeLabelHeight);
 			return new PawnNodeLayout(pawn, portraitRect, labelRect);
 		}
 
@@ -294,7 +294,7 @@ namespace Galteren.RimWorld.TwoWayRelationsView.UI
 		/// </summary>
 		private Rect ResolveOpinionLabelRect(Rect graphRect, Vector2 lineStart, Vector2 lineEnd, Vector2 preferredCenter, string label, List<Rect> occupiedRects)
 		{
-			Rect bounds = graphRect.ContractedBy(3f);
+			Rect bounds = graphRect.ContractedBy(RelationViewSettings.OpinionLabelCollisionPadding);
 			Vector2 lineDirection = lineEnd - lineStart;
 			if (lineDirection.sqrMagnitude <= 0.0001f)
 			{
@@ -325,9 +325,9 @@ namespace Galteren.RimWorld.TwoWayRelationsView.UI
 			// Starting at 0 means a candidate that only ties the preferred spot's overlap count
 			// never replaces it. Only strictly fewer overlaps do.
 			float bestDistanceSquared = 0f;
-			for (int pushOutStep = 0; pushOutStep <= 5; pushOutStep++)
+			for (int pushOutStep = 0; pushOutStep <= RelationViewSettings.OpinionLabelCollisionRadialSteps; pushOutStep++)
 			{
-				for (int alongSide = 0; alongSide <= 2; alongSide++)
+				for (int alongSide = 0; alongSide <= RelationViewSettings.OpinionLabelCollisionTangentSteps; alongSide++)
 				{
 					int sideStart = alongSide == 0 ? 0 : -1;
 					int sideEnd = alongSide == 0 ? 0 : 1;
@@ -335,7 +335,7 @@ namespace Galteren.RimWorld.TwoWayRelationsView.UI
 					// so they try both sides of the line.
 					for (int sideSign = sideStart; sideSign <= sideEnd; sideSign += 2)
 					{
-						Vector2 offset = outwardDirection * (14f * pushOutStep) + lineDirection * (14f * alongSide * sideSign);
+						Vector2 offset = outwardDirection * (RelationViewSettings.OpinionLabelCollisionStep * pushOutStep) + lineDirection * (RelationViewSettings.OpinionLabelCollisionStep * alongSide * sideSign);
 						Rect candidateRect = ClampRectToBounds(BuildOpinionRect(preferredCenter + offset, label), bounds);
 						int overlapCount = CountOverlaps(candidateRect, occupiedRects);
 						float distanceSquared = offset.sqrMagnitude;
@@ -365,9 +365,8 @@ namespace Galteren.RimWorld.TwoWayRelationsView.UI
 			Text.Font = GameFont.Tiny;
 			float measuredWidth = Text.CalcSize(label).x;
 			Text.Font = previousFont;
-			float rectWidth = Mathf.Max(34f, measuredWidth + 8f);
-			float rectHeight = 18f;
-			return new Rect(centerPosition.x - rectWidth * 0.5f, centerPosition.y - rectHeight * 0.5f, rectWidth, rectHeight);
+			float rectWidth = Mathf.Max(RelationViewSettings.OpinionLabelMinWidth, measuredWidth + RelationViewSettings.OpinionLabelHorizontalPadding * 2f);
+			return new Rect(centerPosition.x - rectWidth * 0.5f, centerPosition.y - RelationViewSettings.OpinionLabelHeight * 0.5f, rectWidth, RelationViewSettings.OpinionLabelHeight);
 		}
 
 		/// <summary>
@@ -386,7 +385,7 @@ namespace Galteren.RimWorld.TwoWayRelationsView.UI
 			int overlapCount = 0;
 			// Stored obstacles are already padded by 3, so the extra 3 here keeps roughly a 6 px
 			// gap between a candidate and anything reserved.
-			Rect paddedRect = ExpandRect(rect, 3f);
+			Rect paddedRect = ExpandRect(rect, RelationViewSettings.OpinionLabelCollisionPadding);
 			for (int index = 0; index < occupiedRects.Count; index++)
 			{
 				if (paddedRect.Overlaps(occupiedRects[index]))
@@ -399,7 +398,7 @@ namespace Galteren.RimWorld.TwoWayRelationsView.UI
 
 		private static void ReserveOpinionLabelRect(List<Rect> occupiedRects, Rect rect)
 		{
-			occupiedRects.Add(ExpandRect(rect, 3f));
+			occupiedRects.Add(ExpandRect(rect, RelationViewSettings.OpinionLabelCollisionPadding));
 		}
 
 		private static Rect ExpandRect(Rect rect, float amount)
@@ -417,9 +416,9 @@ namespace Galteren.RimWorld.TwoWayRelationsView.UI
 			Color previousColor = GUI.color;
 			GameFont previousFont = Text.Font;
 			TextAnchor previousAnchor = Text.Anchor;
-			GUI.color = new Color(0.06f, 0.06f, 0.06f, 0.88f);
+			GUI.color = new Color(0.06f, 0.06f, 0.06f, RelationViewSettings.OpinionLabelBackgroundAlpha);
 			Widgets.DrawBoxSolid(labelRect, GUI.color);
-			DrawRectOutline(labelRect, 1f, borderColor);
+			DrawRectOutline(labelRect, RelationViewSettings.OpinionLabelBorderThickness, borderColor);
 			Text.Anchor = TextAnchor.MiddleCenter;
 			Text.Font = GameFont.Tiny;
 			GUI.color = textColor;
