@@ -14,7 +14,7 @@ namespace Galteren.RimWorld.TwoWayRelationsView.Core
         {
             var harmony = new Harmony(TwoWayRelationsMod.HarmonyId);
             harmony.PatchAll();
-            Log.Message("[TwoWayRelationsView] Harmony initialized.");
+            Log.Message(TwoWayRelationsMod.LogPrefix + " Harmony initialized.");
         }
     }
 }

@@ -21,7 +21,7 @@ namespace Galteren.RimWorld.TwoWayRelationsView.Core
         {
             Instance = this;
             Settings = GetSettings<TwoWayRelationsSettings>();
-            Log.Message("[TwoWayRelationsView] Mod instance created.");
+            Log.Message(LogPrefix + " Mod instance created.");
         }
 
         public static void SaveSettings()

@@ -10,6 +10,7 @@ using System;
 using System.Collections.Generic;
 using HarmonyLib;
 using RimWorld;
+using Galteren.RimWorld.TwoWayRelationsView.Core;
 using Galteren.RimWorld.TwoWayRelationsView.Services;
 using Galteren.RimWorld.TwoWayRelationsView.UI;
 using UnityEngine;
@@ -219,7 +220,7 @@ namespace Galteren.RimWorld.TwoWayRelationsView.Patches
                 return;
             }
 
-            Log.Error("[TwoWayRelationsView]" + messagePrefix + ex);
+            Log.Error(TwoWayRelationsMod.LogPrefix + messagePrefix + ex);
         }
 
         private static void LogWarningOnce(string warningKey, string messagePrefix, Exception ex)
@@ -230,7 +231,7 @@ namespace Galteren.RimWorld.TwoWayRelationsView.Patches
             }
 
             // Warnings log only the exception message, with no stack trace.
-            Log.Warning("[TwoWayRelationsView]" + messagePrefix + ex.Message);
+            Log.Warning(TwoWayRelationsMod.LogPrefix + messagePrefix + ex.Message);
         }
     }
 }
